@@ -1,0 +1,10 @@
+#nullable enable
+
+namespace SuperComposerGUI;
+
+/// <summary>
+/// App.xaml の相互作用ロジック
+/// </summary>
+public partial class App
+{
+}
