@@ -27,6 +27,7 @@ public partial class MainWindow
 
 
         InitializeComponent();
+        this.DataContext = new MainWindowViewModel();
 
         // TextEditor exists only after InitializeComponent.
         TextEditor.SyntaxHighlighting = definition;

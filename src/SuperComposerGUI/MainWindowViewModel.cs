@@ -125,9 +125,9 @@ namespace SuperComposerGUI
             {
                 //バッファ確保
                 var BufferHandle = Marshal.AllocHGlobal(32);
-                // The list instance is kept and mutated in place, so this property raises no
-                // change notification for the new contents.
-                this.MidiOutputList.Value.Clear();
+                // A new list is filled and given to the property, so that it notifies the view of
+                // the new contents.
+                var outputList = new List<string>();
                 //デバイス数を取得
                 var MIDIDeviceCount = MIDIIOLibWrapper.MIDIOut_GetDeviceNum();
                 // Each name is read through the same 32-byte native buffer, so a longer name is
@@ -135,8 +135,9 @@ namespace SuperComposerGUI
                 for (var i = 0; i < MIDIDeviceCount; i++)
                 {
                     MIDIIOLibWrapper.MIDIOut_GetDeviceName(i, BufferHandle, 32);
-                    this.MidiOutputList.Value.Add(Marshal.PtrToStringAnsi(BufferHandle)!);
+                    outputList.Add(Marshal.PtrToStringAnsi(BufferHandle)!);
                 }
+                this.MidiOutputList.Value = outputList;
                 //一番目をデフォルトに設定
                 if (this.MidiOutputList.Value.Count > 0)
                     this.MidiOutputSelected.Value = this.MidiOutputList.Value[0];
@@ -161,6 +162,7 @@ namespace SuperComposerGUI
                         SendLine(LogString,"<Error>" + DateTime.Now.ToString("[HH:mm:ss]") + "An error occurred while disconnecting the device.");
         }
                     this.IsConnected.Value = false;
+                    this.ConnectionButtonString.Value = "接続";
                 }
                 else
                 {

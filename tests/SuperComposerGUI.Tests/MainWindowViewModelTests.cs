@@ -34,10 +34,14 @@ namespace SuperComposerGUI.Tests
         {
             var viewModel = new MainWindowViewModel();
             var log = LogOf(viewModel);
+            var announced = new List<List<string>>();
+            viewModel.MidiOutputList.Subscribe(announced.Add);
 
             viewModel.RefreshMidiDevicesCommand.Execute();
 
             Assert.Equal(new[] { "MIDIIO Stand-in Port 1", "MIDIIO Stand-in Port 2" }, viewModel.MidiOutputList.Value);
+            Assert.Equal(2, announced.Count);
+            Assert.Same(viewModel.MidiOutputList.Value, announced[1]);
             Assert.Equal("MIDIIO Stand-in Port 1", viewModel.MidiOutputSelected.Value);
             Assert.EndsWith("Refreshed MIDI Devices List.Count: 2", Assert.Single(log));
         }
