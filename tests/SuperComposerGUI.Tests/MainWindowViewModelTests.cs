@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Xunit;
 
 namespace SuperComposerGUI.Tests
@@ -44,6 +45,23 @@ namespace SuperComposerGUI.Tests
             Assert.Same(viewModel.MidiOutputList.Value, announced[1]);
             Assert.Equal("MIDIIO Stand-in Port 1", viewModel.MidiOutputSelected.Value);
             Assert.EndsWith("Refreshed MIDI Devices List.Count: 2", Assert.Single(log));
+        }
+
+        [Fact]
+        public void TransferToneData_SendsWholeMessageToConnectedDevice()
+        {
+            var viewModel = new MainWindowViewModel();
+            var log = LogOf(viewModel);
+            // Connect shows a MessageBox on failure and cannot run here: the handle is opened as it does.
+            typeof(MainWindowViewModel).GetField("_midiHandler", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .SetValue(viewModel, MIDIIOLibWrapper.MIDIOut_Open("MIDIIO Stand-in Port 1"));
+            viewModel.ToneEditorDocument.Value.Text = "1 2 3";
+            viewModel.TargetToneNumber.Value = "5";
+
+            viewModel.TransferToneDataCommand.Execute();
+
+            // F0 43 10 4C 09 00 05, the 7 tone bytes packed into 8, F7.
+            Assert.EndsWith("Sent 16Bytes.", Assert.Single(log));
         }
 
         [Theory]
