@@ -29,16 +29,17 @@ namespace SuperComposerGUI
             target.Value = text;
             target.Value = null;
         }
-        void SaveToneFile()
+        bool SaveToneFile()
         {
             var dlg = new System.Windows.Forms.SaveFileDialog();
             dlg.Filter = "SPR Tone(*.spr)|*.spr";
             var result = dlg.ShowDialog();
             if (result == System.Windows.Forms.DialogResult.OK)
+            {
                 System.IO.File.WriteAllText(dlg.FileName, this.ToneEditorDocument.Value.Text);
-            // This log line is written even when the dialog is cancelled, in which case FileName
-            // is empty.
-            SendLine(this.LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Saved at " + dlg.FileName + ".");
+                SendLine(this.LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Saved at " + dlg.FileName + ".");
+            }
+            return result == System.Windows.Forms.DialogResult.OK;
         }
         void LoadToneFile()
         {
@@ -49,8 +50,8 @@ namespace SuperComposerGUI
             {
                 var text = System.IO.File.ReadAllText(dlg.FileName);
                 this.ToneEditorDocument.Value.Text = text;
+                SendLine(this.LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Loaded from " + dlg.FileName + ".");
             }
-            SendLine(this.LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Loaded from " + dlg.FileName + ".");
         }
         /// <summary>
         /// Packs 8-bit bytes into 7-bit-safe form: each group of up to 7 source bytes is preceded
@@ -137,6 +138,7 @@ namespace SuperComposerGUI
                     MIDIIOLibWrapper.MIDIOut_GetDeviceName(i, BufferHandle, 32);
                     outputList.Add(Marshal.PtrToStringAnsi(BufferHandle)!);
                 }
+                Marshal.FreeHGlobal(BufferHandle);
                 this.MidiOutputList.Value = outputList;
                 //一番目をデフォルトに設定
                 if (this.MidiOutputList.Value.Count > 0)
@@ -210,8 +212,8 @@ namespace SuperComposerGUI
                     var Result = System.Windows.MessageBox.Show("ファイルが空ではありません。保存しますか？", "確認", System.Windows.MessageBoxButton.YesNoCancel);
                     if (Result == System.Windows.MessageBoxResult.Yes)
                     {
-                        this.SaveToneFile();
-                        this.ToneEditorDocument.Value.Text = "";
+                        if (this.SaveToneFile())
+                            this.ToneEditorDocument.Value.Text = "";
                     }
                     else if (Result == System.Windows.MessageBoxResult.No)
                     {
@@ -307,13 +309,14 @@ namespace SuperComposerGUI
                             //C#側ハンドル
                             nint hSend = 0;
                             //バッファ確保
-                            hSend = Marshal.AllocHGlobal(1024);
+                            hSend = Marshal.AllocHGlobal(altTone.Count);
 
                             //C#からC
                             Marshal.Copy(altTone.ToArray(), 0, hSend, altTone.Count);
 
                             //送出
                             var result = MIDIIOLibWrapper.MIDIOut_PutMIDIMessage(this._midiHandler, hSend, altTone.Count);
+                            Marshal.FreeHGlobal(hSend);
                             SendLine(LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Sent " + result + "Bytes.");
                         }
                         else

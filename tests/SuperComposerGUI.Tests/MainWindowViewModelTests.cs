@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -47,21 +48,24 @@ namespace SuperComposerGUI.Tests
             Assert.EndsWith("Refreshed MIDI Devices List.Count: 2", Assert.Single(log));
         }
 
-        [Fact]
-        public void TransferToneData_SendsWholeMessageToConnectedDevice()
+        // 3 values: F0 43 10 4C 09 00 05, the 7 tone bytes packed into 8, F7. 2000 values, 2004 tone
+        // bytes packed into 2291, are more than the 1024 bytes that the send buffer once held.
+        [Theory]
+        [InlineData(3, 16)]
+        [InlineData(2000, 2299)]
+        public void TransferToneData_SendsWholeMessageToConnectedDevice(int values, int sent)
         {
             var viewModel = new MainWindowViewModel();
             var log = LogOf(viewModel);
             // Connect shows a MessageBox on failure and cannot run here: the handle is opened as it does.
             typeof(MainWindowViewModel).GetField("_midiHandler", BindingFlags.NonPublic | BindingFlags.Instance)!
                 .SetValue(viewModel, MIDIIOLibWrapper.MIDIOut_Open("MIDIIO Stand-in Port 1"));
-            viewModel.ToneEditorDocument.Value.Text = "1 2 3";
+            viewModel.ToneEditorDocument.Value.Text = string.Join(" ", Enumerable.Repeat("255", values));
             viewModel.TargetToneNumber.Value = "5";
 
             viewModel.TransferToneDataCommand.Execute();
 
-            // F0 43 10 4C 09 00 05, the 7 tone bytes packed into 8, F7.
-            Assert.EndsWith("Sent 16Bytes.", Assert.Single(log));
+            Assert.EndsWith("Sent " + sent + "Bytes.", Assert.Single(log));
         }
 
         [Theory]
