@@ -11,7 +11,7 @@ namespace LogWindow.Behaviors
         /// Registered under the name AppendLine so XAML binds through that property; every new
         /// value is appended to the attached TextBox as one line.
         /// </summary>
-        public static readonly DependencyProperty AppendTextProperty =
+        public static readonly DependencyProperty AppendLineProperty =
                 DependencyProperty.Register(nameof(AppendLine), typeof(string),
                 typeof(AppendLineToTextBoxBehavior), new PropertyMetadata(string.Empty, OnAppendLineChanged));
 
@@ -41,13 +41,13 @@ namespace LogWindow.Behaviors
             // True when all text fits in view, or when the remaining space below the viewport is
             // within a small tolerance.
             return textBox.ExtentHeight <= textBox.ViewportHeight ||
-                    textBox.ExtentHeight - (textBox.VerticalOffset + textBox.ViewportHeight) <= 00.1;
+                    textBox.ExtentHeight - (textBox.VerticalOffset + textBox.ViewportHeight) <= 0.1;
         }
 
         public string AppendLine
         {
-            get { return (string)GetValue(AppendTextProperty); }
-            set { SetValue(AppendTextProperty, value); }
+            get { return (string)GetValue(AppendLineProperty); }
+            set { SetValue(AppendLineProperty, value); }
         }
     }
 }
