@@ -17,7 +17,7 @@ namespace SuperComposerGUI
         /// Native output handle returned by MIDIOut_Open; zero until a connection is made, and only
         /// meaningful while IsConnected is true.
         /// </summary>
-        nint _midiHandler = 0;
+        nint _midiHandle = 0;
 
         /// <summary>
         /// LogString has mode None, so every assignment notifies even if the text repeats;
@@ -61,7 +61,7 @@ namespace SuperComposerGUI
         /// </summary>
         public static int Encode8To7(ref List<byte> dest, List<byte> src, int length)
         {
-            var distOffset = 0;
+            var destOffset = 0;
             var destIndex = 0;
             for (var srcIndex = 0; srcIndex < length; srcIndex++)
             {
@@ -74,25 +74,25 @@ namespace SuperComposerGUI
                     {
                         if ((src[destIndex + d] & 0x80) != 0)
                         {
-                            // distOffset*8 is the header position of the current group, since each
+                            // destOffset*8 is the header position of the current group, since each
                             // earlier group took exactly 8 bytes.
-                            dest[distOffset * 8] |= (byte)(1 << (6 - d));
+                            dest[destOffset * 8] |= (byte)(1 << (6 - d));
                         }
                         else
                         {
-                            dest[distOffset * 8] &= (byte)~(1 << (6 - d));
+                            dest[destOffset * 8] &= (byte)~(1 << (6 - d));
                         }
                     }
-                    distOffset++;
+                    destOffset++;
                     // Reserves the slot for the data byte; the header byte added just before now
                     // sits at the group's start.
                     dest.Add(0);
                 }
                 // Data bytes are placed after all headers so far, keeping only the low 7 bits.
-                dest[distOffset + destIndex++] = (byte)(src[srcIndex] & 0x7F);
+                dest[destOffset + destIndex++] = (byte)(src[srcIndex] & 0x7F);
 
             }
-            return destIndex + distOffset;
+            return destIndex + destOffset;
         }
         public ReactivePropertySlim<ICSharpCode.AvalonEdit.Document.TextDocument> ToneEditorDocument { get; set; } = new ReactivePropertySlim<ICSharpCode.AvalonEdit.Document.TextDocument>(new ICSharpCode.AvalonEdit.Document.TextDocument());
         public ReactivePropertySlim<List<String>> MidiOutputList { get; set; } = new ReactivePropertySlim<List<string>>(new List<String>());
@@ -155,7 +155,7 @@ namespace SuperComposerGUI
                 {
                     try
                     {
-                        MIDIIOLibWrapper.MIDIOut_Close(this._midiHandler);
+                        MIDIIOLibWrapper.MIDIOut_Close(this._midiHandle);
                         SendLine(this.LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Disconnected.Device:" + this.MidiOutputSelected.Value);
                     }
                     catch
@@ -186,7 +186,7 @@ namespace SuperComposerGUI
                 {
                     try
                     {
-                        this._midiHandler = MIDIIOLibWrapper.MIDIOut_Open(this.MidiOutputSelected.Value);
+                        this._midiHandle = MIDIIOLibWrapper.MIDIOut_Open(this.MidiOutputSelected.Value);
                         SendLine(LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Connected.   Device:" + this.MidiOutputSelected.Value);
                     }
                     catch
@@ -315,7 +315,7 @@ namespace SuperComposerGUI
                             Marshal.Copy(altTone.ToArray(), 0, hSend, altTone.Count);
 
                             //送出
-                            var result = MIDIIOLibWrapper.MIDIOut_PutMIDIMessage(this._midiHandler, hSend, altTone.Count);
+                            var result = MIDIIOLibWrapper.MIDIOut_PutMIDIMessage(this._midiHandle, hSend, altTone.Count);
                             Marshal.FreeHGlobal(hSend);
                             SendLine(LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Sent " + result + "Bytes.");
                         }

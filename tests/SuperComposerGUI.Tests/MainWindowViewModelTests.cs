@@ -58,7 +58,7 @@ namespace SuperComposerGUI.Tests
             var viewModel = new MainWindowViewModel();
             var log = LogOf(viewModel);
             // Connect shows a MessageBox on failure and cannot run here: the handle is opened as it does.
-            typeof(MainWindowViewModel).GetField("_midiHandler", BindingFlags.NonPublic | BindingFlags.Instance)!
+            typeof(MainWindowViewModel).GetField("_midiHandle", BindingFlags.NonPublic | BindingFlags.Instance)!
                 .SetValue(viewModel, MIDIIOLibWrapper.MIDIOut_Open("MIDIIO Stand-in Port 1"));
             viewModel.ToneEditorDocument.Value.Text = string.Join(" ", Enumerable.Repeat("255", values));
             viewModel.TargetToneNumber.Value = "5";
