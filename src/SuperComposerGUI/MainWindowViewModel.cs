@@ -48,8 +48,7 @@ namespace SuperComposerGUI
             var result = dlg.ShowDialog();
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                var text = System.IO.File.ReadAllText(dlg.FileName);
-                this.ToneEditorDocument.Value.Text = text;
+                this.ToneEditorDocument.Value.Text = System.IO.File.ReadAllText(dlg.FileName);
                 SendLine(this.LogString, "<Info >" + DateTime.Now.ToString("[HH:mm:ss]") + "Loaded from " + dlg.FileName + ".");
             }
         }
